@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 
 namespace ProcessManagerIA
@@ -65,7 +64,7 @@ namespace ProcessManagerIA
 					Process[] otherProcesses = Process.GetProcessesByName(processName);
 
 					// Process is already running
-					if (otherProcesses.Count() > 0)
+					if (otherProcesses.Length > 0)
 					{
 						m_refProcess = otherProcesses[0];
 						return;
